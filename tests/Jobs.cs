@@ -290,6 +290,8 @@ public class Jobs
         Step("0 click:Speed");
         Step("0 click:Speed");
         Assert.Equal((15f, 70f, "Bought !"), (Player.speed, Score.money, speed.GetComponentInChildren<Text>().text));
+        Step("0 click:Corpse");
+        Assert.Equal((20f, 1), (Score.money, PlayerPrefs.GetInt("permanent")));
         Step("0.1 Tab");
         Step("0.1 F");
         Until(() => Text("Counter") == "PREPARE FOR WAVE 4", 0.1f);
