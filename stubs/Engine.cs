@@ -18,7 +18,6 @@ namespace UnityEngine
             var source = original as GameObject ?? ((Component)original).gameObject;
             var copy = source.Copy(null, position - source.transform.position);
             copy.name = source.name + "(Clone)";
-            copy.transform.position = position;
             copy.transform.rotation = rotation;
             return copy;
         }
@@ -113,7 +112,7 @@ namespace UnityEngine
                     r.material = r.sharedMaterial;
                 copy.components.Add(clone);
             }
-            foreach (var child in transform.children.ToList())
+            foreach (var child in transform.children)
                 child.gameObject.Copy(copy.transform, offset);
             return copy;
         }
