@@ -16,6 +16,7 @@ public class Controller : MonoBehaviour {
     HeroFeedbackOnScreen _feedback;
     public bool pause;
     GameObject _sel;
+    Material _seeThrough;
     public UnityEngine.UI.Image cursor;
     public Material trans;
     public Material solid;
@@ -121,11 +122,14 @@ public class Controller : MonoBehaviour {
                 // velocity twice the remaining offset.
                 _currentUsed.GetComponent<Rigidbody>().velocity = (transform.position + _camera.transform.forward * 1.5f - _currentUsed.transform.position) * 2;
                 Color color = _currentUsed.GetComponent<MeshRenderer>().material.color;
-                MaterialSwitch(_currentUsed, true);
+                // The see-through copy is made once a grab, not anew each frame.
+                if (_currentUsed.GetComponent<MeshRenderer>().sharedMaterial != _seeThrough)
+                    MaterialSwitch(_currentUsed, true);
                 // Alpha fades with distance, e.g. 2 units away gives 0.5 and 4 or more is fully
                 // opaque.
                 color.a = (transform.position - _currentUsed.transform.position).magnitude / 4;
                 _currentUsed.GetComponent<MeshRenderer>().material.SetColor("_Color", color);
+                _seeThrough = _currentUsed.GetComponent<MeshRenderer>().material;
                 // Within 3.5 units, releasing the button will throw; the red cursor signals that.
                 if ((transform.position - _currentUsed.transform.position).magnitude < 3.5f)
                 {
@@ -164,6 +168,9 @@ public class Controller : MonoBehaviour {
                 {
                     if (hit.rigidbody != null)
                     {
+                        // The highlight moves off the prop aimed at before.
+                        if (_sel != null)
+                            _sel.GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", Color.black);
                         _sel = hit.rigidbody.gameObject;
                         Color color = _sel.GetComponent<MeshRenderer>().material.color;
                         _sel.GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", color);

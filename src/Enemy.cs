@@ -66,7 +66,7 @@ public class Enemy : MonoBehaviour {
                 if (_shRate > shootRate)
                 {
                     _shRate = 0;
-                    var g = Instantiate(projectile, transform.position + transform.forward * 1.5f, Quaternion.identity) as GameObject;
+                    var g = Instantiate(projectile, transform.position + transform.forward * 1.5f, transform.rotation) as GameObject;
                     g.GetComponent<ConstantForce>().force = transform.forward * 20;
                     transform.GetChild(0).GetComponent<MeshRenderer>().material.color = GetComponent<MeshRenderer>().material.color;
                     transform.GetChild(0).GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", transform.GetChild(0).GetComponent<MeshRenderer>().material.color);

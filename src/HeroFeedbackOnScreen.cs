@@ -15,6 +15,12 @@ public class HeroFeedbackOnScreen : MonoBehaviour {
         material = new Material(Shader.Find("Hidden/HeroHurt"));
     }
 
+    // Releases the private material with the component
+    void OnDestroy ()
+    {
+        DestroyImmediate(material);
+    }
+
     // Postprocess the image
     void OnRenderImage (RenderTexture source, RenderTexture destination)
     {

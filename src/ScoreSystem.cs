@@ -47,15 +47,23 @@ public class ScoreSystem : MonoBehaviour {
             _comboTime = 2;
         _counterChain++;
         _currentChain += s;
+        // The bests follow the open combo, so a wave that ends inside its window counts it.
+        if (_counterChain > bestChain)
+            bestChain = _counterChain;
+        if (_currentChain > bestCombo)
+            bestCombo = _currentChain;
     }
     //At the end of the wave the combo for the wave attack is added for some money
     public void waveEnd()
     {
         // Best chain (hit count) of the wave is paid out as money, then both bests reset for the
-        // next wave.
+        // next wave, and the open combo closes so that it is not counted again.
         money += bestChain;
         bestCombo = 0;
         bestChain = 0;
+        _comboTime = 0;
+        _counterChain = 0;
+        _currentChain = 0;
     }
 	void Update () {
         _mText.text = "Money : " + (int)money;

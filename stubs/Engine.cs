@@ -29,6 +29,9 @@ namespace UnityEngine
                 o.destroyed = true;
         }
 
+        /// <summary>An asset such as a material goes at once.</summary>
+        public static void DestroyImmediate(Object obj) { obj.destroyed = true; }
+
         static bool Gone(Object o) => o is null || o.destroyed || o is Component c && c.gameObject.destroyed;
         public static bool operator ==(Object a, Object b) => Gone(a) && Gone(b) || ReferenceEquals(a, b) && !Gone(a);
         public static bool operator !=(Object a, Object b) => !(a == b);

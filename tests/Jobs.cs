@@ -243,6 +243,11 @@ public class Jobs
         Until(() => Text("Counter") == "GO");
         Assert.Equal("action", Get<AudioSource>("Spawner").clip.name);
         Until(() => Bad.Length > 0);
+        foreach (var bad in Bad)
+            UnityEngine.Object.Destroy(bad);
+        Step("0");
+        // The last group falls while the combo from its hit is still open.
+        Until(() => Bad.Length > 0);
         Score.Score(10);
         Until(() =>
         {
@@ -253,6 +258,8 @@ public class Jobs
         Step("0");
         Assert.Equal("WAVE 1 RESULT\nBest Chain : 1\nBest Combo : 10", Text("Counter"));
         Assert.Equal((2f, 1, "WAVE 2"), (Score.money, PlayerPrefs.GetInt("LastWave"), Text("Wave")));
+        Step("2");
+        Assert.Equal((0, 0), (Score.bestChain, Score.bestCombo));
     }
 
     [Fact]
