@@ -124,12 +124,14 @@ public class Controller : MonoBehaviour {
                 Color color = _currentUsed.GetComponent<MeshRenderer>().material.color;
                 // The see-through copy is made once a grab, not anew each frame.
                 if (_currentUsed.GetComponent<MeshRenderer>().sharedMaterial != _seeThrough)
+                {
                     MaterialSwitch(_currentUsed, true);
+                    _seeThrough = _currentUsed.GetComponent<MeshRenderer>().material;
+                }
                 // Alpha fades with distance, e.g. 2 units away gives 0.5 and 4 or more is fully
                 // opaque.
                 color.a = (transform.position - _currentUsed.transform.position).magnitude / 4;
                 _currentUsed.GetComponent<MeshRenderer>().material.SetColor("_Color", color);
-                _seeThrough = _currentUsed.GetComponent<MeshRenderer>().material;
                 // Within 3.5 units, releasing the button will throw; the red cursor signals that.
                 if ((transform.position - _currentUsed.transform.position).magnitude < 3.5f)
                 {

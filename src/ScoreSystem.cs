@@ -77,12 +77,7 @@ public class ScoreSystem : MonoBehaviour {
         }
         else
         {
-            // When the window closes, the best chain and combo are recorded and the counters
-            // reset.
-            if (_counterChain > bestChain)
-                bestChain = _counterChain;
-            if (_currentChain > bestCombo)
-                bestCombo = _currentChain;
+            // When the window closes, the counters reset; Score has already recorded the bests.
             _counterChain = 0;
             _currentChain = 0;
             if (_cText.color.a > 0)
