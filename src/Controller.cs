@@ -170,8 +170,8 @@ public class Controller : MonoBehaviour {
                 {
                     if (hit.rigidbody != null)
                     {
-                        // The highlight moves off the prop aimed at before.
-                        if (_sel != null)
+                        // When the aim moves to another prop, the highlight leaves the one before.
+                        if (_sel != null && _sel != hit.rigidbody.gameObject)
                             _sel.GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", Color.black);
                         _sel = hit.rigidbody.gameObject;
                         Color color = _sel.GetComponent<MeshRenderer>().material.color;
